@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
+using System.Linq;
 using Xunit;
 
 namespace TaldaZa.Tests
@@ -91,7 +92,7 @@ namespace TaldaZa.Tests
             Assert.Equal(name + ".zip " + name + " 1", send.EMailBodyText);
             using (ZipArchive archive = ZipFile.OpenRead(zip.FilePath))
             {
-                Assert.Equal(new[] { "First.txt", "second.txt" }, Array.ConvertAll(new List<ZipArchiveEntry>(archive.Entries).ToArray(), e => e.FullName));
+                Assert.Equal(new[] { "First.txt", "second.txt" }, archive.Entries.Select(e => e.FullName));
                 using (StreamReader reader = new StreamReader(archive.GetEntry("second.txt").Open()))
                 {
                     Assert.Equal("two", reader.ReadToEnd());
