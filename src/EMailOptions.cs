@@ -835,7 +835,7 @@ namespace TaldaZa
         /// <summary>
         /// Defaults are applied before the null check, so even a call that returns false leaves the
         /// object in its default state. Child elements are matched by exact, case-sensitive name.
-        /// Their order in the file does not matter, and unknown names are ignored.
+        /// Their order in the file does not matter, and unknown names and comments are ignored.
         /// </summary>
         public bool LoadXml(System.Xml.XmlElement node)
         {
@@ -843,7 +843,7 @@ namespace TaldaZa
 
             if (node == null)
                 return false;
-            foreach (System.Xml.XmlElement element in node.ChildNodes)
+            foreach (System.Xml.XmlElement element in node.SelectNodes("*"))
             {
                 if (element.Name.Equals("EMailSettings"))
                 {
@@ -1357,8 +1357,8 @@ namespace TaldaZa
 
 
 
-            // When this attribute is absent, the value cast below is whatever i holds from the
-            // previous attribute read.
+            // When this attribute is absent, the default useAllTo is kept.
+            i = (int)SearchEMailUseAddresses.useAllTo;
             if (elem.Attributes["use-adresses"] != null)
             {
                 s = elem.Attributes["use-adresses"].Value;
@@ -1418,7 +1418,7 @@ namespace TaldaZa
             System.Collections.Generic.List<string> fileList = new System.Collections.Generic.List<string>();
             System.Collections.Generic.List<string> displayList = new System.Collections.Generic.List<string>();
 
-            foreach (System.Xml.XmlElement childNode in elem.ChildNodes)
+            foreach (System.Xml.XmlElement childNode in elem.SelectNodes("*"))
             {
                 if (childNode.Name.Equals("Files"))
                 {
@@ -1602,6 +1602,7 @@ namespace TaldaZa
                 {
                     AppendAttribute(xmlDoc, elemMessage, "preambul-subject", searchSubjectDelimiters[0]);
                     AppendAttribute(xmlDoc, elemMessage, "postambul-subject", searchSubjectDelimiters[0]);
+                    bDefined = true;
                 }
             }
             if (!bDefined)

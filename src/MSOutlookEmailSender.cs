@@ -519,7 +519,7 @@ namespace TaldaZa
                 int j = -1;
                 if (postambul.Length != 0)
                     {
-                    j = source.IndexOf(postambul, k + preambul.Length + 1);
+                    j = source.IndexOf(postambul, k + preambul.Length);
                     if (j < 0)
                         break;
                     }
@@ -835,7 +835,7 @@ namespace TaldaZa
 
                 int j = -1;
 
-                j = source.IndexOf(searchAttsEnd, k + searchAttsBegin.Length + 1);
+                j = source.IndexOf(searchAttsEnd, k + searchAttsBegin.Length);
                 if (j < 0)
                      break;
 

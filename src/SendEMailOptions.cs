@@ -427,9 +427,10 @@ namespace TaldaZa
             if (attachments == null) return "";
 
             CultureInfo cinfo = Thread.CurrentThread.CurrentCulture;
+            CultureInfo uiInfo = Thread.CurrentThread.CurrentUICulture;
             // The thread culture is switched to en-US while files are read, so culture-sensitive
-            // calls such as ToLower run under those rules; the saved culture object is put back at
-            // the end.
+            // calls such as ToLower run under those rules; the saved culture objects are put back
+            // at the end.
             Thread.CurrentThread.CurrentUICulture = Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");
 
             List<String> delims = new List<string>();
@@ -462,7 +463,8 @@ namespace TaldaZa
                 }
             }
 
-            Thread.CurrentThread.CurrentUICulture = Thread.CurrentThread.CurrentCulture = cinfo;
+            Thread.CurrentThread.CurrentUICulture = uiInfo;
+            Thread.CurrentThread.CurrentCulture = cinfo;
 
             return ret;
 
@@ -525,15 +527,14 @@ namespace TaldaZa
                 z.EncodeUTF8 = true; 
 
                 // Each file is stored under its Display name with Deflate compression. A file that
-                // cannot be added is skipped without notice, so the archive may hold fewer entries
-                // than the list.
+                // cannot be added makes the result empty, so the separate files are kept.
                 foreach (EMailAttachment fileToAttach in files)
                 {
                     try
                     {
                         z.AddFile(ZipStorer.Compression.Deflate, fileToAttach.FilePath, fileToAttach.Display, fileToAttach.Display);
                     }
-                    catch { }
+                    catch { return ""; }
                 }
             }
 
@@ -571,9 +572,9 @@ namespace TaldaZa
 
                 if (postambul.Length != 0)
                 {
-                    // The postambul search starts one character past the end of the preambul, so
-                    // every captured piece is at least one character long.
-                    le = source.IndexOf(postambul, index + preambul.Length + 1);
+                    // The postambul search starts right after the preambul, so an empty piece ends
+                    // at its own postambul.
+                    le = source.IndexOf(postambul, index + preambul.Length);
                     if (le < 0) break; //end postambul not found
                 }
                 else
@@ -633,6 +634,7 @@ namespace TaldaZa
                         if (zip.ExtractFile(entry, pathPdfFile))
                         {
                             string buff = GetSubjectFromFile(pathPdfFile);
+                            try { File.Delete(pathPdfFile); } catch { }
                             if (buff.Length > 0 && buff.ToLower() != ";")
                                 ret += buff;
                         }
@@ -678,8 +680,9 @@ namespace TaldaZa
                             }
                             catch { }
 
-                            if (pgtxt == null) return "";
-                            if (pgtxt == "") return "";
+                            // A page without text adds nothing; the pages after it are still read.
+                            if (pgtxt == null) pgtxt = "";
+                            if (pgtxt == "") { idx++; continue; }
 
                             if (emailTemplateOptions.SearchSubjectDelimiters != null)
                             {
@@ -1052,7 +1055,10 @@ namespace TaldaZa
 
 
             // Recipients are rebuilt from the template on every call. This discards what was set
-            // through EMailTO, EMailCC and EMailBCC or added by an earlier call.
+            // through EMailTO, EMailCC and EMailBCC or added or searched by an earlier call.
+            searchedTO = new List<string>();
+            searchedCC = new List<string>();
+            searchedBCC = new List<string>();
             if (emailTemplateOptions.TO == null)
             {
                 to = new List<string>();
@@ -1134,11 +1140,11 @@ namespace TaldaZa
                     {
                         eMailAttachments.RemoveAt(0);
                     }                    
-                }
 
-                // The archive entry uses the zipPath and zipName that GetZipNew filled in.
-                EMailAttachment eMailAttachment = new EMailAttachment(zipPath, zipName);
-                eMailAttachments.Add(eMailAttachment);                
+                    // The archive entry uses the zipPath and zipName that GetZipNew filled in.
+                    EMailAttachment eMailAttachment = new EMailAttachment(zipPath, zipName);
+                    eMailAttachments.Add(eMailAttachment);
+                }
             }
 
             bodyFormat = emailTemplateOptions.BodyFormat;

@@ -288,6 +288,7 @@ namespace TaldaZa
             if (attachments == null) return "";
             //try force decimal point in region proper
             CultureInfo saveCultureInfo = Thread.CurrentThread.CurrentCulture;
+            CultureInfo saveUICultureInfo = Thread.CurrentThread.CurrentUICulture;
             // The thread culture is switched to en-US while PDFs are read and restored afterwards.
             // An exception thrown between the switch and the restore would leave en-US in place.
             Thread.CurrentThread.CurrentUICulture = new CultureInfo("en-US");
@@ -321,7 +322,7 @@ namespace TaldaZa
                     }
             }
             Thread.CurrentThread.CurrentCulture = saveCultureInfo;
-            Thread.CurrentThread.CurrentUICulture = saveCultureInfo;
+            Thread.CurrentThread.CurrentUICulture = saveUICultureInfo;
             return result;
         }
         /// <summary>
@@ -379,11 +380,10 @@ namespace TaldaZa
                     try
                     {
                         // The Display name is used both as the entry name and as its comment. A
-                        // file that fails to add is skipped quietly, so the zip can end up holding
-                        // fewer entries than files.
+                        // file that fails to add makes the result empty, so the files are kept.
                         zip.AddFile(ZipStorer.Compression.Deflate, item.FilePath, item.Display, item.Display);
                     }
-                    catch { }
+                    catch { return ""; }
                 }
             }
             return zipPath;
@@ -410,10 +410,9 @@ namespace TaldaZa
                 int endi = -1;
                 if (postambul.Length != 0)
                 {
-                    // The search for the end delimiter starts one character past the start
-                    // delimiter, so an end delimiter that comes right after the start delimiter is
-                    // not matched.
-                    endi = source.IndexOf(postambul, index + preambul.Length + 1);
+                    // The search for the end delimiter starts right after the start delimiter,
+                    // so an empty value ends at its own end delimiter.
+                    endi = source.IndexOf(postambul, index + preambul.Length);
                     if (endi < 0) break;
                 }
                 else
@@ -465,6 +464,7 @@ namespace TaldaZa
                         if (zipStor.ExtractFile(item, tempFileName))
                         {
                             string subject = GetSubjectFromFile(tempFileName);
+                            try { File.Delete(tempFileName); } catch { }
                             if (subject.Length > 0)
                                 if (subject.ToLower() != ";")
                                 {
@@ -514,10 +514,10 @@ namespace TaldaZa
                             }
                             catch { }
 
-                            // An empty or unreadable page ends the whole file with "", which also
-                            // drops any subject found on earlier pages.
-                            if (text == null) return "";
-                            if (text == "") return "";
+                            // An empty or unreadable page adds nothing; the pages after it are
+                            // still read.
+                            if (text == null) text = "";
+                            if (text == "") { i++; continue; }
                             if (emailTemplateOptions.SearchSubjectDelimiters != null)
                             {
                                 if (emailTemplateOptions.SearchSubjectDelimiters.Length == 2)
@@ -788,7 +788,10 @@ namespace TaldaZa
             emailTemplateOptions.RedemptionSession = this.redemptionSession;
             emailTemplateOptions.OutlookApplication = this.outlookApplication;
             // Recipient lists are rebuilt from the template, which discards values set earlier
-            // through EMailTO, EMailCC or EMailBCC.
+            // through EMailTO, EMailCC or EMailBCC, and addresses searched by an earlier call.
+            searchedTO = new List<string>();
+            searchedCC = new List<string>();
+            searchedBCC = new List<string>();
             if (emailTemplateOptions.TO == null)
             {
                 to = new List<string>();
@@ -859,8 +862,8 @@ namespace TaldaZa
             }
             
 
-            // A zip entry is added even when GetZipNew returns "" (for example, with no
-            // attachments). That entry then has the default or empty zipPath.
+            // The zip entry is added only when GetZipNew wrote the archive; with no attachments,
+            // or a file that could not be added, the list stays as it is.
             if (emailTemplateOptions.ZipAttachments)
             {
                 // Verify if the attachments needs to be compressed
@@ -872,11 +875,11 @@ namespace TaldaZa
                     {
                         eMailAttachments.RemoveAt(0);
                     }
-                }
 
-                // and add the zip attachment.
-                EMailAttachment att = new EMailAttachment(zipPath, zipName);
-                eMailAttachments.Add(att);
+                    // and add the zip attachment.
+                    EMailAttachment att = new EMailAttachment(zipPath, zipName);
+                    eMailAttachments.Add(att);
+                }
             }
            
 

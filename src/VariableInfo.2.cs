@@ -16,8 +16,7 @@ namespace TaldaZa
 
         public VariableInfo()
         {
-            // ReplaceVal is left null by this constructor. The copy constructor does not copy
-            // ReplaceVal either.
+            // ReplaceVal is left null by this constructor. The copy constructor copies it.
             Name = StartDelimiter = EndDelimiter = "";
         }
         public VariableInfo(VariableInfo vi)
@@ -25,6 +24,7 @@ namespace TaldaZa
             Name = vi.Name;
             StartDelimiter = vi.StartDelimiter;
             EndDelimiter = vi.EndDelimiter;
+            ReplaceVal = vi.ReplaceVal;
         }
 
         public override string ToString()
@@ -38,7 +38,7 @@ namespace TaldaZa
         public List<VariableInfo> variables = new List<VariableInfo>();
         private void LoadXmlVariables(XmlElement elem)
         {
-            foreach (XmlElement item in elem.ChildNodes)
+            foreach (XmlElement item in elem.SelectNodes("*"))
             {
                 string name = item.Name;
                 name = name.ToUpper();
@@ -75,7 +75,7 @@ namespace TaldaZa
         private bool LoadXml(XmlElement node)
         {
             if (node == null) return false;
-            foreach (XmlElement item in node.ChildNodes)
+            foreach (XmlElement item in node.SelectNodes("*"))
             {
                 if (item.Name == "Variables")
                 {

@@ -1,7 +1,7 @@
 /*
  * Holds one variable as read from the Variables section of the configuration: its name, start and
  * end delimiters, and replacement value. ToString wraps the name in percent signs, so NAME shows
- * as %NAME%. The copy constructor copies everything except ReplaceVal.
+ * as %NAME%. The copy constructor copies all four values.
  */
 using System.Windows.Forms;
 
@@ -43,6 +43,7 @@ namespace TaldaZa
             Name = vi.Name;
             StartDelimiter = vi.StartDelimiter;
             EndDelimiter = vi.EndDelimiter;
+            ReplaceVal = vi.ReplaceVal;
         }
 
         public override string ToString()

@@ -20,7 +20,7 @@ namespace TaldaZa
         private void LoadXmlVariables(XmlElement elem)
         {
             string s;
-            foreach (XmlElement pelem in elem.ChildNodes)
+            foreach (XmlElement pelem in elem.SelectNodes("*"))
             {
                 s = pelem.Name;
                 s = s.ToUpper();
@@ -59,7 +59,7 @@ namespace TaldaZa
         {
             if (node == null) return false;
 
-            foreach (XmlElement elem in node.ChildNodes)
+            foreach (XmlElement elem in node.SelectNodes("*"))
             {
 
                 // The Variables element name is matched case-sensitively, unlike the Var_

@@ -31,7 +31,8 @@ namespace TaldaZa.Tests
         public void Subject_IsTakenFromPdfAndFromPdfInsideZip()
         {
             string folder = TestFiles.NewFolder();
-            string pdf = TestFiles.Pdf(Path.Combine(folder, "invoice.PDF"), "Invoice\nSUBJ:Invoice 42:END", "SUBJ:Page two:END");
+            // The blank page between is passed over.
+            string pdf = TestFiles.Pdf(Path.Combine(folder, "invoice.PDF"), "Invoice\nSUBJ:Invoice 42:END", "", "SUBJ:Page two:END");
             string zip = ZipWith(Path.Combine(folder, "packed.zip"), Guid.NewGuid().ToString("N") + ".pdf",
                 TestFiles.Pdf(Path.Combine(folder, "zipped.pdf"), "SUBJ:Zipped:END"));
 

@@ -52,6 +52,10 @@ namespace TaldaZa.Tests
             EMailOptions fromText = new EMailOptions();
             Assert.True(fromText.LoadInnerXml(Settings));
             Assert.Equal(options.GetXML(false), fromText.GetXML(false));
+
+            // Comments among the elements are passed over.
+            Assert.True(fromText.LoadInnerXml(Settings.Replace("<Message", "<!-- m --><Message").Replace("<Files", "<!-- f --><Files")));
+            Assert.Equal(options.GetXML(false), fromText.GetXML(false));
         }
 
         [Fact]

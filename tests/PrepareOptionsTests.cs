@@ -101,6 +101,21 @@ namespace TaldaZa.Tests
         }
 
         [Fact]
+        public void Zip_KeepsTheAttachmentsWhenNoArchiveIsWritten()
+        {
+            EMailOptions template = new EMailOptions();
+            template.ZipAttachments = true;
+            Assert.Empty(TestFiles.Prepare(template).EMailAttachments);
+
+            string folder = TestFiles.NewFolder();
+            string file = Path.Combine(folder, "kept.txt");
+            File.WriteAllText(file, "kept");
+            string missing = Path.Combine(folder, "missing.txt");
+            SendEMailOptions send = TestFiles.Prepare(template, TestFiles.Attachment(file), TestFiles.Attachment(missing));
+            Assert.Equal(new[] { file, missing }, Array.ConvertAll(send.EMailAttachments, a => a.FilePath));
+        }
+
+        [Fact]
         public void Zip_UsesTheGivenPathAndName()
         {
             string folder = TestFiles.NewFolder();
