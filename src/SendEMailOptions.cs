@@ -869,13 +869,7 @@ namespace TaldaZa
 
             // Short date and short time are formatted with the current thread culture.
             string dateToken = DateTime.Now.ToShortDateString();
-            string dateTokenLong = DateTime.Now.ToLongDateString();
-            string timeTokenLong = DateTime.Now.ToLongTimeString();
             string timeToken = DateTime.Now.ToShortTimeString();
-            string timeStampShort = DateTime.Now.ToString();
-            string timeStampLong = DateTime.Now.ToString();
-            string userName = System.Environment.MachineName;
-            string userLogin = System.Environment.UserName;
 
             ret = ret.Replace("%DATE%", dateToken);
 
