@@ -902,8 +902,7 @@ namespace TaldaZa
                 return false;
             }
             System.Xml.XmlElement node = xmlDoc.DocumentElement;
-            bool bResult = LoadXml(node);
-            return bResult;
+            return LoadXml(node);
         }
 
 
@@ -923,8 +922,7 @@ namespace TaldaZa
                 return false;
             }
             System.Xml.XmlElement node = xmlDoc.DocumentElement;
-            bool bResult = LoadXml(node);
-            return bResult;
+            return LoadXml(node);
         }
 
 
@@ -1415,8 +1413,8 @@ namespace TaldaZa
             }
             zipAttachments = (i == 0) ? false : true;
 
-            System.Collections.Generic.List<string> fileList = new System.Collections.Generic.List<string>();
-            System.Collections.Generic.List<string> displayList = new System.Collections.Generic.List<string>();
+            List<string> fileList = new List<string>();
+            List<string> displayList = new List<string>();
 
             foreach (System.Xml.XmlElement childNode in elem.SelectNodes("*"))
             {
@@ -1424,12 +1422,11 @@ namespace TaldaZa
                 {
                     foreach (System.Xml.XmlAttribute att in childNode.Attributes)
                     {
-                        string sname = att.Name;
-                        sname = sname.ToUpper();
+                        string sname = att.Name.ToUpper();
                         // Any attribute whose name contains "ATT_", in any letter case, counts as
                         // a file. Attributes are taken in document order, not by the number after
                         // the underscore.
-                        if (sname.Contains("ATT_".ToUpper()))
+                        if (sname.Contains("ATT_"))
                         {
                             fileList.Add(att.Value);
                         }
@@ -1440,9 +1437,8 @@ namespace TaldaZa
                 {
                     foreach (System.Xml.XmlAttribute att in childNode.Attributes)
                     {
-                        string sname = att.Name;
-                        sname = sname.ToUpper();
-                        if (sname.Contains("Att_".ToUpper()))
+                        string sname = att.Name.ToUpper();
+                        if (sname.Contains("ATT_"))
                         {
                             displayList.Add(att.Value);
                         }

@@ -22,11 +22,10 @@ namespace TaldaZa
             string s;
             foreach (XmlElement pelem in elem.SelectNodes("*"))
             {
-                s = pelem.Name;
-                s = s.ToUpper();
+                s = pelem.Name.ToUpper();
                 // A child element qualifies when its upper-cased name contains VAR_, so Var_1,
                 // var_x and MyVar_A all count.
-                if (s.Contains("Var_".ToUpper()))
+                if (s.Contains("VAR_"))
                 {
                     VariableInfo variableInfo = new VariableInfo();
                     if (pelem.Attributes["Name"] != null)
@@ -75,15 +74,14 @@ namespace TaldaZa
 
         public void Load(string configPath)
         {
-            string configName = configPath;
-            if (!File.Exists(configName))
+            if (!File.Exists(configPath))
             {
                 return;
             }
             string rezStr = "";
             try
             {
-                rezStr = File.ReadAllText(configName);
+                rezStr = File.ReadAllText(configPath);
             }
             catch
             {
@@ -100,7 +98,7 @@ namespace TaldaZa
                 return;
             }
             XmlElement documentXML = scriptDoc.DocumentElement;
-           bool rez = LoadXml(documentXML);
+            LoadXml(documentXML);
         }        
 
     }
