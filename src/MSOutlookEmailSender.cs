@@ -244,15 +244,15 @@ namespace TaldaZa
                 xe.AppendChild(xc);
                 try
                     {
-                    object ooo = pi.GetValue(o, null);
-                    if (ooo != null)
+                    object value = pi.GetValue(o, null);
+                    if (value != null)
                         {
-                        xc.InnerText = ooo.ToString();
+                        xc.InnerText = value.ToString();
                         if (level > 0)
                             {
                             try
                                 {
-                                DumpObject(xc, ooo, level - 1);
+                                DumpObject(xc, value, level - 1);
                                 }
                             catch { }
                             }

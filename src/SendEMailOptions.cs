@@ -809,14 +809,14 @@ namespace TaldaZa
             // Joins the Display names with ';'; for example a.pdf and b.pdf give a.pdf;b.pdf.
             foreach (EMailAttachment entry in files)
             {                
-                string pathPdfFile = entry.Display;
+                string display = entry.Display;
                 if (ret.Length == 0)
                 {
-                    ret = pathPdfFile;
+                    ret = display;
                 }
                 else
                 {
-                    ret += ";" + pathPdfFile;
+                    ret += ";" + display;
                 }
 
             }
@@ -838,14 +838,14 @@ namespace TaldaZa
 
                 // Unlike GetAttNames, this takes the file name from FilePath rather than Display,
                 // so C:\x\a.pdf contributes a.
-                string pathPdfFile = Path.GetFileNameWithoutExtension(entry.FilePath);
+                string nameNoExt = Path.GetFileNameWithoutExtension(entry.FilePath);
                 if (ret.Length == 0)
                 {
-                    ret = pathPdfFile;
+                    ret = nameNoExt;
                 }
                 else
                 {
-                    ret += ";" + pathPdfFile;
+                    ret += ";" + nameNoExt;
                 }
 
             }
