@@ -444,7 +444,6 @@ namespace TaldaZa
             delims[3] = "";
             delims[4] = "";
             delims[5] = "";
-            delims[0] = "";
             }
         public void SetDelims(string[] delims)
             {
