@@ -130,7 +130,7 @@ namespace TaldaZa
         /// </summary>
         SendEMailOptions SendOptions { get; set; }
         /// <summary>
-        /// The shown code does not say how the key and htmlEditor are used.
+        /// Unlocks the product with the key and sets the HTML editor.
         /// </summary>
         void Unlock(string key, string htmlEditor);
         UserControl About { set; }
